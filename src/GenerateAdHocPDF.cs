@@ -164,7 +164,7 @@ namespace GridX.Report.PDF
 						case (int)PDFObjects.TextField:
 							TextField _pdfFieldText = new TextField(_pdfWriter, new Rectangle(int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["left_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["left_y"]) + System.Convert.ToInt32(_schema.Rows[ii]["object_height"]), int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["right_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["right_y"])), System.Convert.ToString(_schema.Rows[ii]["object_name"]));
 							_pdfFieldText.BorderWidth = 1;
-							_pdfFieldText.BorderColor = iTextSharp.text.Color.BLACK;
+							_pdfFieldText.BorderColor = iTextSharp.text.BaseColor.Black;
 							//TextField.MULTILINE
 							_pdfFieldText.Options = 0x1000;
 							_pdfFieldText.Text = GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"]));
@@ -190,7 +190,7 @@ namespace GridX.Report.PDF
 							{
 								RadioCheckField _pdfRadioCheckField = new RadioCheckField(_pdfWriter, new Rectangle(int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_left_x[jj]), _pageHeight - System.Convert.ToInt32(_left_y[jj]) + System.Convert.ToInt32(_schema.Rows[ii]["object_height"]), int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_right_x[jj]), _pageHeight - System.Convert.ToInt32(_right_y[jj])), System.Convert.ToString(_schema.Rows[ii]["object_name"]), jj.ToString());
 								_pdfRadioCheckField.BorderWidth = 1;
-								_pdfRadioCheckField.BorderColor = iTextSharp.text.Color.BLACK;
+								_pdfRadioCheckField.BorderColor = iTextSharp.text.BaseColor.Black;
 								_pdfRadioCheckField.CheckType = RadioCheckField.TYPE_CHECK;
 								_pdfRadioCheckField.Checked = (GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"])) == jj.ToString() ? true : false);
 								_pdfRadioField.AddKid(_pdfRadioCheckField.RadioField);
@@ -199,12 +199,12 @@ namespace GridX.Report.PDF
 							break;
 
 						case (int)PDFObjects.Barcode417:
-							BarcodePDF417 _pdfBarcodePDF417 = new BarcodePDF417();
-							_pdfBarcodePDF417.Options = BarcodePDF417.PDF417_FIXED_RECTANGLE;
-							_pdfBarcodePDF417.CodeColumns = 5;
-							_pdfBarcodePDF417.CodeRows = 45;
-							_pdfBarcodePDF417.SetText(GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"])));
-							Image _imagePDF417 = _pdfBarcodePDF417.GetImage();
+							BarcodePdf417 _pdfBarcodePdf417 = new BarcodePdf417();
+							_pdfBarcodePdf417.Options = BarcodePdf417.PDF417_FIXED_RECTANGLE;
+							_pdfBarcodePdf417.CodeColumns = 5;
+							_pdfBarcodePdf417.CodeRows = 45;
+							_pdfBarcodePdf417.SetText(GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"])));
+							Image _imagePDF417 = _pdfBarcodePdf417.GetImage();
 							_imagePDF417.SetAbsolutePosition(int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["left_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["left_y"]) + System.Convert.ToInt32(_schema.Rows[ii]["object_height"]));
 							_pdfCanvas.AddImage(_imagePDF417);
 							break;

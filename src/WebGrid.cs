@@ -380,7 +380,7 @@ namespace GridX.Web
         {
             ArrayList al = new ArrayList();
 
-            if (source != null)
+            if (source != null && useDataSource)
             {
                 if (WebGridColumnsValuesAtEditOrInsert == null)
                 {
@@ -1094,7 +1094,7 @@ namespace GridX.Web
                         foreach (string key in WebGridColumnsValuesAtEditOrInsert.Keys)
                         {
                             bool bFoundControl = false;
-                            System.Web.UI.Control c = t.FindControl(key);
+                            System.Web.UI.Control c = t.FindControl(key) ?? new System.Web.UI.Control();
                             if (c.GetType().ToString() == "System.Web.UI.WebControls.TextBox")
                             {
                                 TextBox _tb = (TextBox)c;

@@ -136,7 +136,7 @@ namespace GridX.Web.Columns
 		{
 			PlaceHolder ph = new PlaceHolder();
 			ph.Controls.Add(new LiteralControl(@"<hr />"));
-			DataRow dr = dv.Table.Rows[row];
+			DataRow dr = dv[row].Row;
 			Table tblOuter = new Table();
 			tblOuter.ID = @"EditZone";
 			if (this.WebGridWorkingMode == WebGridWorkingMode.Insert)
@@ -364,7 +364,7 @@ namespace GridX.Web.Columns
 			return ctrl;
 		}
 		
-		private void SetStyle(WebControl ctrl, WebGridColumnControlStyle WebGridColumnControlStyle)
+		internal void SetStyle(WebControl ctrl, WebGridColumnControlStyle WebGridColumnControlStyle)
 		{
 			if (WebGridColumnControlStyle != null)
 			{
