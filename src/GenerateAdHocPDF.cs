@@ -114,7 +114,7 @@ namespace GridX.Report.PDF
 			DataTable _dataTable = _dataSet.Tables[0];
 			for (int ii = 0; ii < _dataTable.Rows.Count; ii++)
 			{
-				Execute(_fileName.Replace(".", "_" + ii.ToString() + "."), _dataTable.Rows[ii]);
+				Execute(Path.Combine(Path.GetDirectoryName(_fileName), Path.GetFileNameWithoutExtension(_fileName) + "_" + ii.ToString() + Path.GetExtension(_fileName)), _dataTable.Rows[ii]);
 			}
 		}
 
