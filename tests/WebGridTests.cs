@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -184,6 +186,37 @@ namespace GridX.Tests
             page.Post(page.Links("S")[0]);
             Assert.DoesNotContain("CancelCommand", page.Events);
             Assert.Contains("EditZone", page.Html);
+        }
+    }
+}
+
+namespace GridX.Tests
+{
+    /// <summary>
+    /// The WebGrid example site, started by example/web/run as the README says.
+    /// </summary>
+    public class ExampleSiteTests
+    {
+        [Fact]
+        public void ExampleSiteShowsThePeopleAndAppliesAnUpdate()
+        {
+            Process run = WebSite.Start("bash", Path.Combine(WebSite.Root, "example", "web", "run") + " 18090");
+            try
+            {
+                WebSite.WaitFor("http://127.0.0.1:18090/");
+                WebPage page = new WebPage("http://127.0.0.1:18090/");
+                Assert.Contains("<td>1</td><td>Anna</td>", page.Html);
+                Assert.DoesNotContain("Fabio", page.Html);
+
+                page.Post(page.Links("!")[1]);
+                page.Post(page.Links("R")[0], page.Field("Name"), "Bruna");
+
+                Assert.Contains("<td>2</td><td>Bruna</td>", page.Html);
+            }
+            finally
+            {
+                WebSite.Stop(run);
+            }
         }
     }
 }
