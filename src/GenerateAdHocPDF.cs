@@ -199,12 +199,12 @@ namespace GridX.Report.PDF
 							break;
 
 						case (int)PDFObjects.Barcode417:
-							BarcodePdf417 _pdfBarcodePdf417 = new BarcodePdf417();
-							_pdfBarcodePdf417.Options = BarcodePdf417.PDF417_FIXED_RECTANGLE;
-							_pdfBarcodePdf417.CodeColumns = 5;
-							_pdfBarcodePdf417.CodeRows = 45;
-							_pdfBarcodePdf417.SetText(GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"])));
-							Image _imagePDF417 = _pdfBarcodePdf417.GetImage();
+							BarcodePdf417 _pdfBarcodePDF417 = new BarcodePdf417();
+							_pdfBarcodePDF417.Options = BarcodePdf417.PDF417_FIXED_RECTANGLE;
+							_pdfBarcodePDF417.CodeColumns = 5;
+							_pdfBarcodePDF417.CodeRows = 45;
+							_pdfBarcodePDF417.SetText(GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"])));
+							Image _imagePDF417 = _pdfBarcodePDF417.GetImage();
 							_imagePDF417.SetAbsolutePosition(int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["left_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["left_y"]) + System.Convert.ToInt32(_schema.Rows[ii]["object_height"]));
 							_pdfCanvas.AddImage(_imagePDF417);
 							break;
