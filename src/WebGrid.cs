@@ -585,6 +585,7 @@ namespace GridX.Web
             
 
             base.PageSize = Convert.ToInt32(PageSize);
+            base.PagerStyle.Visible = this.WebGridWorkingMode == WebGridWorkingMode.View;
 
             base.DataBind();
 

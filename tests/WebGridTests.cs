@@ -116,6 +116,7 @@ namespace GridX.Tests
             WebPage page = Open("");
             page.Post(page.Links("!")[1]);
             Assert.Contains("value=\"Bruno\"", page.Html);
+            Assert.Empty(page.Links(">"));
 
             page.Post(page.Links("R")[0], page.Field("Name"), "Bruna", page.Field("Country"), "1");
 
@@ -165,6 +166,7 @@ namespace GridX.Tests
             page.Post(page.Links("1")[0]);
             Assert.DoesNotContain("value=\"Anna\"", page.Html);
             Assert.Contains("EditZone", page.Html);
+            Assert.Empty(page.Links(">"));
 
             page.Post(page.Links("R")[0], page.Field("Id"), "8", page.Field("Name"), "Hugo", page.Field("Country"), "2", page.Field("Level"), "1", page.Field("Secret"), "s");
 
