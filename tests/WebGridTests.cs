@@ -211,9 +211,11 @@ namespace GridX.Tests
                 Assert.DoesNotContain("Fabio", page.Html);
 
                 page.Post(page.Links("!")[1]);
-                page.Post(page.Links("R")[0], page.Field("Name"), "Bruna");
+                string note = new string('n', 20000);
+                page.Post(page.Links("R")[0], page.Field("Name"), "Bruna", page.Field("Notes"), note);
 
                 Assert.Contains("<td>2</td><td>Bruna</td>", page.Html);
+                Assert.Contains(note, page.Html);
             }
             finally
             {
