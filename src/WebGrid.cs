@@ -447,11 +447,11 @@ namespace GridX.Web
                             {
                                 if (Convert.ToBoolean(WebGridDisabledViewColumns[((DataView)source.DataSource).Table.Columns[i].ColumnName]))
                                 {
-                                    bAddColumn = true;
+                                    bAddColumn = false;
                                 }
                                 else
                                 {
-                                    bAddColumn = false;
+                                    bAddColumn = true;
                                 }
                             }
                             if (bAddColumn)
@@ -497,11 +497,11 @@ namespace GridX.Web
                                     {
                                         if (Convert.ToBoolean(WebGridDisabledSortColumns[((DataView)source.DataSource).Table.Columns[i].ColumnName]))
                                         {
-                                            bAddSortColumn = true;
+                                            bAddSortColumn = false;
                                         }
                                         else
                                         {
-                                            bAddSortColumn = false;
+                                            bAddSortColumn = true;
                                         }
                                     }
                                     if (bAddSortColumn)

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Net.Http;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -45,6 +46,17 @@ namespace GridX.Tests
             Assert.Contains("<option selected=\"selected\" value=\"5\">5</option>", page.Html);
             Assert.Contains("<option value=\"50\">50</option>", page.Html);
             Assert.Contains("<option value=\"2\">2</option>", page.Html);
+        }
+
+        [Fact]
+        public void LookupShowsAQuestionMarkForANullValueAndTheErrorOfAMissingTextField()
+        {
+            WebPage page = Open("");
+            page.Post(page.Links("8")[0]);
+            Assert.Contains("<td>?</td>", page.Html);
+
+            HttpRequestException error = Assert.Throws<HttpRequestException>(() => Open("?text=Title"));
+            Assert.Contains("Title", error.Message);
         }
 
         [Fact]
@@ -120,14 +132,14 @@ namespace GridX.Tests
 
             page.Post(page.Links("R")[0], page.Field("Name"), "Bruna", page.Field("Country"), "1");
 
-            Assert.Contains("EVENT UpdateCommand Update Country=1 Id=2 Level=1 Name=Bruna Secret=hidden", page.Events);
+            Assert.Contains("EVENT UpdateCommand Update Country=1 Id=2 Level=J Name=Bruna Secret=hidden", page.Events);
             Assert.Contains("2Bruno", Rows(page));
         }
 
         [Fact]
         public void UpdateWithDisabledEditColumnsGivesNullForTheColumnsLeftOut()
         {
-            WebPage page = Open("?edit=Id,Name");
+            WebPage page = Open("?edit=Country,Level,Secret");
             page.Post(page.Links("!")[1]);
             Assert.Equal("", page.Field("Country"));
 
@@ -168,9 +180,9 @@ namespace GridX.Tests
             Assert.Contains("EditZone", page.Html);
             Assert.Empty(page.Links(">"));
 
-            page.Post(page.Links("R")[0], page.Field("Id"), "8", page.Field("Name"), "Hugo", page.Field("Country"), "2", page.Field("Level"), "1", page.Field("Secret"), "s");
+            page.Post(page.Links("R")[0], page.Field("Id"), "8", page.Field("Name"), "Hugo", page.Field("Country"), "2", page.Field("Level"), "J", page.Field("Secret"), "s");
 
-            Assert.Contains("EVENT UpdateCommand Insert Country=2 Id=8 Level=1 Name=Hugo Secret=s", page.Events);
+            Assert.Contains("EVENT UpdateCommand Insert Country=2 Id=8 Level=J Name=Hugo Secret=s", page.Events);
             Assert.Equal("1Anna 2Bruno 3Carla 4Dario 5Elena", Rows(page));
         }
 

@@ -150,11 +150,11 @@ namespace GridX.Web.Columns
 				{
 					if (Convert.ToBoolean(this.WebGridDisabledEditColumns[dv.Table.Columns[x].ColumnName]))
 					{
-						fill = true;
+						fill = false;
 					}
 					else
 					{
-						fill = false;
+						fill = true;
 					}
 				}
 				if (fill)

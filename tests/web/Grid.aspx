@@ -4,8 +4,9 @@
 <%@ Import Namespace="GridX.Web" %>
 <%@ Register TagPrefix="gridx" Namespace="GridX.Web" Assembly="GridX" %>
 <script runat="server">
-	// A WebGrid over seven people, bound on every request. ?sort=S sorts the view, ?edit=A,B sets WebGridDisabledEditColumns
-	// and ?deny=1 makes the Before* handlers set Error = 1. Each event is written as "EVENT ..." before the page.
+	// A WebGrid over seven people, bound on every request. ?sort=S sorts the view, ?edit=A,B sets WebGridDisabledEditColumns,
+	// ?text=T sets the DataTextField of the Level lookup and ?deny=1 makes the Before* handlers set Error = 1.
+	// Each event is written as "EVENT ..." before the page.
 	void Page_Load(object sender, EventArgs e)
 	{
 		DataSet ds = new DataSet();
@@ -15,29 +16,31 @@
 		countries.Rows.Add(1, "Italy");
 		countries.Rows.Add(2, "France");
 		DataTable levels = new DataTable("Levels");
-		levels.Columns.Add("Id", typeof(int));
+		levels.Columns.Add("Id", typeof(string));
 		levels.Columns.Add("Label", typeof(string));
-		levels.Rows.Add(1, "Junior");
-		levels.Rows.Add(2, "Senior");
+		levels.Rows.Add("J", "Junior");
+		levels.Rows.Add("S", "Senior");
 		DataTable people = ds.Tables.Add("People");
 		people.Columns.Add("Id", typeof(int));
 		people.Columns.Add("Name", typeof(string));
 		people.Columns.Add("Country", typeof(int));
-		people.Columns.Add("Level", typeof(int));
+		people.Columns.Add("Level", typeof(string));
 		people.Columns.Add("Secret", typeof(string));
 		string[] names = { "Anna", "Bruno", "Carla", "Dario", "Elena", "Fabio", "Gina" };
-		for (int i = 0; i < names.Length; i++) people.Rows.Add(i + 1, names[i], i % 2 + 1, 2 - i % 2, "hidden");
+		for (int i = 0; i < names.Length; i++) people.Rows.Add(i + 1, names[i], i % 2 + 1, i % 2 == 0 ? "S" : "J", "hidden");
+		people.Rows[6]["Level"] = DBNull.Value;
 		ds.Relations.Add(new DataRelation("PeopleCountry", people.Columns["Country"], countries.Columns["Id"], false));
 		if (Request["sort"] != null) ds.DefaultViewManager.DataViewSettings["People"].Sort = Request["sort"];
 		if (!IsPostBack)
 		{
 			Grid.WebGridColumnsAlias = Table("Id", "Number", "Name", "Full name", "Country", "Country", "Level", "Level", "Secret", "Secret");
-			Grid.WebGridDisabledViewColumns = Table("Id", true, "Name", true, "Country", true, "Level", true);
-			Grid.WebGridDisabledSortColumns = Table("Id", true, "Name", true);
+			Grid.WebGridDisabledViewColumns = Table("Secret", true);
+			Grid.WebGridDisabledSortColumns = Table("Country", true, "Level", true);
 			WebGridColumnDatasource level = new WebGridColumnDatasource();
 			level.DataSource = levels;
 			level.DataTextField = "Label";
 			level.DataValueField = "Id";
+			if (Request["text"] != null) level.DataTextField = Request["text"];
 			Grid.WebGridColumnsDatasources = Table("Level", level);
 			if (Request["edit"] != null)
 			{

@@ -147,7 +147,7 @@ namespace GridX.Web.Columns
             }
             catch(Exception e)
             {                
-                throw new Exception (e.InnerException.Message);
+                throw new Exception (e.InnerException != null ? e.InnerException.Message : e.Message);
             }
         } 
 
@@ -177,7 +177,7 @@ namespace GridX.Web.Columns
             }
             catch(Exception e)
             {
-                throw new Exception (e.InnerException.Message);
+                throw new Exception (e.InnerException != null ? e.InnerException.Message : e.Message);
             }
         }
 
@@ -197,7 +197,7 @@ namespace GridX.Web.Columns
                 {
                     if(this.WebGridColumnDatasource.DataSource != null)
                     {
-                        DataRow[] drColumn = this.WebGridColumnDatasource.DataSource.Select(this.WebGridColumnDatasource.DataValueField + "=" + ((DataRowView)container.DataItem)[this.DataField].ToString());
+                        DataRow[] drColumn = this.WebGridColumnDatasource.DataSource.Select(this.WebGridColumnDatasource.DataValueField + (Convert.IsDBNull(((DataRowView)container.DataItem)[this.DataField]) ? " IS NULL" : "='" + ((DataRowView)container.DataItem)[this.DataField].ToString().Replace("'", "''") + "'"));
                         if(drColumn != null && drColumn.Length > 0)
                         {
                             cell.Controls.Add(new LiteralControl(HttpUtility.HtmlEncode(System.Convert.ToString(((DataRow)drColumn.GetValue(0))[this.WebGridColumnDatasource.DataTextField]))));
@@ -220,11 +220,11 @@ namespace GridX.Web.Columns
             }
             catch(IndexOutOfRangeException ex)
             {
-                throw new Exception(ex.InnerException.Message + " Specified DataField was not found.");
+                throw new Exception((ex.InnerException != null ? ex.InnerException.Message : ex.Message) + " Specified DataField was not found.");
             }
             catch(Exception ex)
             {
-                throw new Exception(ex.InnerException.Message);
+                throw new Exception(ex.InnerException != null ? ex.InnerException.Message : ex.Message);
             }
         }
         private void SetStyle(WebControl ctrl, WebGridColumnControlStyle WebGridColumnControlStyle)
