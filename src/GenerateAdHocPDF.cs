@@ -79,7 +79,7 @@ namespace GridX.Report.PDF
 		{
 			XmlNode _xn = _xd.SelectSingleNode("descendant::table[@name='" + TableName + "']");
 			for (int ii = 0; ii < _xn.Attributes.Count; ii++) { if (ReportAttributes.ContainsKey(_xn.Attributes[ii].Name)) ReportAttributes[_xn.Attributes[ii].Name] = _xn.Attributes[ii].Value; }
-			MemoryStream _memoryStream = new MemoryStream(System.Text.Encoding.Default.GetBytes(_xn.InnerXml));
+			MemoryStream _memoryStream = new MemoryStream(System.Text.Encoding.UTF8.GetBytes(_xn.InnerXml));
 			ReadSchema(_memoryStream);
 		}
 
@@ -173,7 +173,7 @@ namespace GridX.Report.PDF
 							break;
 
 						case (int)PDFObjects.ComboField:
-							_pdfForm.AddComboBox(System.Convert.ToString(_schema.Rows[ii]["object_name"]), System.Convert.ToString(_schema.Rows[ii]["object_name"]).Split(';'), GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"])), true, _fieldBaseFont, _fieldFont.Size, int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["left_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["left_y"]) + System.Convert.ToInt32(_schema.Rows[ii]["object_height"]), int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["right_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["right_y"]));
+							_pdfForm.AddComboBox(System.Convert.ToString(_schema.Rows[ii]["object_name"]), System.Convert.ToString(_schema.Rows[ii]["object_caption"]).Split(';'), GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"])), true, _fieldBaseFont, _fieldFont.Size, int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["left_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["left_y"]) + System.Convert.ToInt32(_schema.Rows[ii]["object_height"]), int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["right_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["right_y"]));
 							break;
 
 						case (int)PDFObjects.CheckField:
@@ -218,6 +218,7 @@ namespace GridX.Report.PDF
 			catch (Exception _exception)
 			{
 				Console.Error.WriteLine(_exception.StackTrace);
+				throw;
 			}
 			finally
 			{

@@ -17,7 +17,9 @@ namespace GridX
 			XmlDocument _xd = new XmlDocument();
 			_xd.XmlResolver = null;
 			_xd.LoadXml(input);
-			Stream outputStream = new System.IO.MemoryStream(System.Text.Encoding.Default.GetBytes(_xd.InnerXml));
+			Stream outputStream = new System.IO.MemoryStream();
+			_xd.Save(outputStream);
+			outputStream.Position = 0;
 			return outputStream;
 		}
 
@@ -26,7 +28,9 @@ namespace GridX
 			XmlDocument _xd = new XmlDocument();
 			_xd.XmlResolver = null;
 			_xd.Load(filename);
-			Stream outputStream = new System.IO.MemoryStream(System.Text.Encoding.Default.GetBytes(_xd.InnerXml));
+			Stream outputStream = new System.IO.MemoryStream();
+			_xd.Save(outputStream);
+			outputStream.Position = 0;
 			return outputStream;
 		}
 

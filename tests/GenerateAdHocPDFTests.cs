@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using GridX.Report.PDF;
 using iTextSharp.text;
@@ -44,7 +46,8 @@ namespace GridX.Tests
             Assert.Equal(0, code);
             Assert.Equal("Anna,Rossi", new PdfReader(Path.Combine(Folder, "invoice_0.pdf")).AcroFields.GetField("Customer"));
             Assert.Equal("Carla,Garcia", new PdfReader(Path.Combine(Folder, "invoice_2.pdf")).AcroFields.GetField("Customer"));
-            Assert.Equal("Spain", new PdfReader(Path.Combine(Folder, "invoice_2.pdf")).AcroFields.GetField("Italy;France;Spain"));
+            Assert.Equal("Spain", new PdfReader(Path.Combine(Folder, "invoice_2.pdf")).AcroFields.GetField("Country"));
+            Assert.Equal(new string[] { "Italy", "France", "Spain" }, new PdfReader(Path.Combine(Folder, "invoice_2.pdf")).AcroFields.GetListOptionExport("Country"));
         }
 
         [Fact]
@@ -62,6 +65,36 @@ namespace GridX.Tests
             Assert.Equal(PageSize.A3.Height, reader.GetPageSizeWithRotation(1).Width);
             Assert.Equal(PageSize.A3.Width, reader.GetPageSizeWithRotation(1).Height);
             Assert.False(reader.IsEncrypted());
+        }
+
+        [Fact]
+        public void LayoutValueThatIsNoNumberMakesExecuteThrow()
+        {
+            GenerateAdHocPDF pdf = new GenerateAdHocPDF();
+            string total = Objects.Replace("<objects>", "").Replace("</objects>", "").Replace("Customer", "Total").Replace("<object_font_size>10<", "<object_font_size>ten<");
+            pdf.ReadSchema(new GridUtils().ConvertXmlStringToStream(Objects.Replace("</objects>", total + "</objects>")));
+
+            Assert.Throws<FormatException>(() => Execute(pdf));
+        }
+
+        [Fact]
+        public void NonAsciiNamesKeepTheirLettersInACLocaleAndUnderADeclaredEncoding()
+        {
+            string layout = Path.Combine(Folder, "letter.xml");
+            string data = Path.Combine(Folder, "rows.xml");
+            File.WriteAllText(layout, "<layouts><table name=\"Letter\">" + Objects.Replace("Customer", "Città") + "</table></layouts>");
+            File.WriteAllText(data, "<rows><row><First>Anna</First><Last>Rossi</Last></row></rows>");
+            File.Delete(Path.Combine(Folder, "letter_0.pdf"));
+            ProcessStartInfo info = new ProcessStartInfo("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "GridX.Example.exe") + " pdf " + layout + " Letter " + data + " " + Path.Combine(Folder, "letter.pdf"));
+            info.UseShellExecute = false;
+            info.EnvironmentVariables["LC_ALL"] = "C";
+            Process.Start(info).WaitForExit();
+            Assert.Equal("Anna,Rossi", new PdfReader(Path.Combine(Folder, "letter_0.pdf")).AcroFields.GetField("Città"));
+
+            GenerateAdHocPDF pdf = new GenerateAdHocPDF();
+            pdf.ReadSchema(new GridUtils().ConvertXmlStringToStream("<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?>" + Objects.Replace("Customer", "Città")));
+
+            Assert.Equal("Anna,Rossi", Execute(pdf).AcroFields.GetField("Città"));
         }
 
         [Fact]
