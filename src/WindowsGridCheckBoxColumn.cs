@@ -24,6 +24,7 @@ namespace GridX.Windows.Columns
 		protected override void Abort(int rowNum)
 		{
 			isEditing = false;
+			customCheckBox.Bounds = Rectangle.Empty;
 			customCheckBox.Leave -= new EventHandler(checkBox_Leave);
 			Invalidate();
 		}
@@ -55,12 +56,12 @@ namespace GridX.Windows.Columns
 			{
 				customCheckBox.Bounds = DataGridTableStyle.DataGrid.GetCurrentCellBounds();
 				customCheckBox.Leave += new EventHandler(checkBox_Leave);
-				customCheckBox.Checked = Convert.ToBoolean(Convert.ToInt32(obj));
+				customCheckBox.Checked = !Convert.IsDBNull(obj) && Convert.ToBoolean(Convert.ToInt32(obj));
 				customCheckBox.Visible = true;
 			}
 			else
 			{
-				customCheckBox.Checked = Convert.ToBoolean(Convert.ToInt32(obj));
+				customCheckBox.Checked = !Convert.IsDBNull(obj) && Convert.ToBoolean(Convert.ToInt32(obj));
 				customCheckBox.Visible = false;
 			}
 			if (customCheckBox.Visible) DataGridTableStyle.DataGrid.Invalidate(bounds);
@@ -70,7 +71,7 @@ namespace GridX.Windows.Columns
 		protected override object GetColumnValueAtRow(CurrencyManager source, int rowNum)
 		{
 			object obj = base.GetColumnValueAtRow(source, rowNum);
-			if (Convert.ToInt32(obj) == 0)
+			if (Convert.IsDBNull(obj) || Convert.ToInt32(obj) == 0)
 			{
 				obj = FalseStateText;
 			}

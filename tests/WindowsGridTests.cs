@@ -57,6 +57,8 @@ namespace GridX.Tests
         public void TableStyleFillsTheClientWidthLessTheRowHeadersWhenTheFormIsResized()
         {
             WindowsGrid grid = Show(People("Born", typeof(DateTime), DateTime.Today, DateTime.Today), null, null);
+            grid.CreateTableStyle(grid.DataSource);
+            Assert.Single(grid.TableStyles);
             DataGridTableStyle style = grid.TableStyles[0];
 
             grid.FindForm().ClientSize = new Size(600, 200);
@@ -103,7 +105,7 @@ namespace GridX.Tests
         [Fact]
         public void CheckBoxColumnShowsItsStateTextsAndCommitsTheCheckedState()
         {
-            DataTable table = People("Active", typeof(bool), true, false);
+            DataTable table = People("Active", typeof(bool), true, DBNull.Value);
             WindowsGridCheckBoxColumn active = new WindowsGridCheckBoxColumn();
             active.TrueStateText = "Yes";
             active.FalseStateText = "No";
@@ -114,6 +116,7 @@ namespace GridX.Tests
             EditAndCommit(grid, 0, 1, delegate { active.CheckBox.Checked = false; });
 
             Assert.Equal(false, table.Rows[0]["Active"]);
+            Assert.Equal("No", grid[0, 1]);
             grid.FindForm().Close();
         }
 
@@ -136,6 +139,8 @@ namespace GridX.Tests
             EditAndCommit(grid, 0, 1, delegate { country.ComboBox.SelectedValue = 2; });
 
             Assert.Equal(2, table.Rows[0]["Country"]);
+            grid.EndEdit(country, 1, true);
+            Assert.Equal(0, country.ComboBox.Width);
             grid.FindForm().Close();
         }
 

@@ -117,6 +117,7 @@ namespace GridX.Windows
 				}
 			} 
  
+			if (this.TableStyles.Contains(tableStyle.MappingName)) this.TableStyles.Remove(this.TableStyles[tableStyle.MappingName]);
 			this.TableStyles.Add(tableStyle); 
  
 			return tableStyle; 
@@ -164,6 +165,7 @@ namespace GridX.Windows.Columns
         protected override void Abort(int rowNum)
         {
             isEditing = false;
+            customComboBox.Bounds = Rectangle.Empty;
             customComboBox.Leave -= new EventHandler(comboBox_Leave);
             this.Invalidate();
         }

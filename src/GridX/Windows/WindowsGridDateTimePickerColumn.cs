@@ -21,6 +21,7 @@ namespace GridX.Windows.Columns
 		protected override void Abort(int rowNum)
 		{
 			isEditing = false;
+			customDateTimePicker.Bounds = Rectangle.Empty;
 			customDateTimePicker.ValueChanged -= new EventHandler(dateTimePicker_ValueChanged);
 			Invalidate();
 		}
