@@ -165,8 +165,7 @@ namespace GridX.Report.PDF
 							TextField _pdfFieldText = new TextField(_pdfWriter, new Rectangle(int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["left_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["left_y"]) + System.Convert.ToInt32(_schema.Rows[ii]["object_height"]), int.Parse(ReportAttributes["left_margin"].ToString()) + System.Convert.ToInt32(_schema.Rows[ii]["right_x"]), _pageHeight - System.Convert.ToInt32(_schema.Rows[ii]["right_y"])), System.Convert.ToString(_schema.Rows[ii]["object_name"]));
 							_pdfFieldText.BorderWidth = 1;
 							_pdfFieldText.BorderColor = iTextSharp.text.BaseColor.Black;
-							//TextField.MULTILINE
-							_pdfFieldText.Options = 0x1000;
+							_pdfFieldText.Options = TextField.MULTILINE;
 							_pdfFieldText.Text = GetValue(_dataRow, System.Convert.ToString(_schema.Rows[ii]["table_field_name"]));
 							PdfFormField _pdfTextField = _pdfFieldText.GetTextField();
 							_pdfForm.AddFormField(_pdfTextField);
