@@ -1079,11 +1079,11 @@ namespace GridX.Web
 
         protected override void OnUpdateCommand(DataGridCommandEventArgs e)
         {
-            WebGridBeforeUpdateEventArgs wgbce = new WebGridBeforeUpdateEventArgs();
+            WebGridBeforeUpdateEventArgs wgbue = new WebGridBeforeUpdateEventArgs();
 
-            OnBeforeUpdate(wgbce);
+            OnBeforeUpdate(wgbue);
 
-            if (wgbce.Error == 0)
+            if (wgbue.Error == 0)
             {
                 Table t = (Table)e.Item.FindControl("EditZone");
                 if (t != null)
