@@ -370,11 +370,7 @@ namespace GridX.Web
 
         protected override ArrayList CreateColumnSet(PagedDataSource source, bool useDataSource)
         {
-            ArrayList al = null;
-
-            al = WebGridCreateColumnSet(source, useDataSource);
-
-            return al;
+            return WebGridCreateColumnSet(source, useDataSource);
         }
         private ArrayList WebGridCreateColumnSet(PagedDataSource source, bool useDataSource)
         {
@@ -869,8 +865,7 @@ namespace GridX.Web
 
             for (int i = 0; i < names.Length; i++)
             {
-                string s = names[i];
-                ddl.Items.Add(Convert.ToString((int)Enum.Parse(typeof(WebGridPageSize), s)));
+                ddl.Items.Add(Convert.ToString((int)Enum.Parse(typeof(WebGridPageSize), names[i])));
             }
 
             ddl.SelectedValue = Convert.ToString(base.PageSize);
