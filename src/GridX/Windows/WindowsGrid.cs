@@ -87,9 +87,9 @@ namespace GridX.Windows
 								tableStyle.GridColumnStyles.Add(comboboxColumn);
 								break;
 							case "GridX.Windows.Columns.WindowsGridDateTimePickerColumn":
-								WindowsGridDateTimePickerColumn dateTimePicker = (WindowsGridDateTimePickerColumn)gridColumnsStyle[columnName];
-								dateTimePicker.MappingName = columnName;
-								tableStyle.GridColumnStyles.Add(dateTimePicker);
+								WindowsGridDateTimePickerColumn dateTimePickerColumn = (WindowsGridDateTimePickerColumn)gridColumnsStyle[columnName];
+								dateTimePickerColumn.MappingName = columnName;
+								tableStyle.GridColumnStyles.Add(dateTimePickerColumn);
 								break;
 							default:
 								DataGridTextBoxColumn textboxColumn = new DataGridTextBoxColumn(); 
